@@ -2,11 +2,8 @@ using paravili.Steps;
 using Emgu.CV;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using System.Resources;
-using paravili.Ui;
 using paravili.UI;
 using Tests.Basics.UI;
-using Tests.Basics.Extensions;
-using paravili.Extensions;
 using Emgu.CV.Structure;
 using Emgu.CV.UI;
 using Sebarf.Diagnostics.Interfaces;
@@ -21,9 +18,9 @@ namespace Tests.Basics
     public class TestMotionByDiff
     {
         [TestMethod]
-        [DeploymentItem ("..\\Libraries\\OpenCV")]
+        [DeploymentItem ("../Libraries/OpenCV")]
         [DeploymentItem("Algorithm")]
-        [DeploymentItem("Images\\TestMotion", "")]
+        [DeploymentItem("Images/TestMotion", "")]
         public void RunTestMotionByDiff()
         {
             var newlyCreatedWindow = new AlgorithmViewer("MotionByDiffColors.xaml", "MotionByDiffColors");

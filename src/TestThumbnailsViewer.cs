@@ -4,7 +4,6 @@ using Tests.Basics.UI;
 using paravili.Services;
 using paravili.Algorithms;
 using Sebarf.Diagnostics.Interfaces;
-using paravili.Ui;
 
 namespace Tests.Basics
 {
