@@ -8,7 +8,7 @@ namespace Tests.Basics
     public class TestVideoGraber
     {
         [TestMethod]
-        [DeploymentItem(@"Videos\Sample.wmv", @"Videos")]
+        [DeploymentItem(@"Videos/Sample.wmv", @"Videos")]
         public void TestGrabVideoFrames()
         {
             var mg = new MediaDetClass { Filename = @"Videos\Sample.wmv", CurrentStream = 0 };
