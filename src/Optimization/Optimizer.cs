@@ -5,6 +5,7 @@ using Emgu.CV;
 using Emgu.CV.Structure;
 using MathNet.Numerics.LinearAlgebra;
 using Sebarf.Diagnostics.Interfaces;
+using paravili;
 
 namespace Tests.Basics.Optimization
 {
