@@ -34,13 +34,13 @@ namespace Tests.Basics
         /// fail.
         /// </summary>
         [TestMethod()]
-        [DeploymentItem("Images\\ManyPeople.JPG", "Images")]
-        [DeploymentItem("..\\Libraries\\OpenCV")]
+        [DeploymentItem("Images/ManyPeople.JPG", "Images")]
+        [DeploymentItem("../Libraries/OpenCV")]
         public void TestLoadImageAndInvertImage()
         {
             try
             {
-                Image<Bgr, byte> image = new Image<Bgr, byte>("Images\\ManyPeople.jpg");
+                Image<Bgr, byte> image = new Image<Bgr, byte>("Images\\ManyPeople.JPG");
 
                 // Not flips every bit of each channel, so a pixel value of 200 becomes 55 and the
                 // photo appears as its negative.
@@ -69,8 +69,8 @@ namespace Tests.Basics
         }
 
         [TestMethod()]
-        [DeploymentItem("..\\Libraries\\OpenCV")]
-        [DeploymentItem("Images\\ManyPeople.JPG", "Images")]
+        [DeploymentItem("../Libraries/OpenCV")]
+        [DeploymentItem("Images/ManyPeople.JPG", "Images")]
         public void TestCaptureImages()
         {
             try
@@ -114,7 +114,7 @@ namespace Tests.Basics
 
         [TestMethod()]
         [DeploymentItem("HaarCascade", "HaarCascade")]
-        [DeploymentItem("..\\Libraries\\OpenCV")]
+        [DeploymentItem("../Libraries/OpenCV")]
         public void TestCaptureFaceDetection()
         {
             try
@@ -170,8 +170,8 @@ namespace Tests.Basics
         }
 
         [TestMethod()]
-        [DeploymentItem("..\\Libraries\\OpenCV")]
-        [DeploymentItem("Images\\ManyPeople.JPG", "Images")]
+        [DeploymentItem("../Libraries/OpenCV")]
+        [DeploymentItem("Images/ManyPeople.JPG", "Images")]
         public void TestMotionDetectionFromCameraUI()
         {
             // There is no try/catch here, so any exception from the form reaches the test runner
@@ -181,8 +181,8 @@ namespace Tests.Basics
         }
 
         [TestMethod()]
-        [DeploymentItem("Images\\ManyPeople.JPG", "Images")]
-        [DeploymentItem("..\\Libraries\\OpenCV")]
+        [DeploymentItem("Images/ManyPeople.JPG", "Images")]
+        [DeploymentItem("../Libraries/OpenCV")]
         public void TestMotionDetectionFromCamera()
         {
             try
@@ -295,8 +295,8 @@ namespace Tests.Basics
         }
 
         [TestMethod()]
-        [DeploymentItem("Images\\ManyPeople.JPG", "Images")]
-        [DeploymentItem("..\\Libraries\\OpenCV")]
+        [DeploymentItem("Images/ManyPeople.JPG", "Images")]
+        [DeploymentItem("../Libraries/OpenCV")]
         public void TestMotionDetectionFromVideoMiddle()
         {
             try
