@@ -18,6 +18,8 @@ namespace Emgu.CV.UI
                 var old = base.Image;
                 base.Image = value == null ? null : value.ToBitmap();
                 if (old != null) old.Dispose();
+                // Paint now: callers set images from Application.Idle, which keeps the queue busy.
+                Refresh();
             }
         }
     }
