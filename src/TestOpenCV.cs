@@ -407,7 +407,7 @@ namespace Tests.Basics
         {
             // The radius is a quarter of width plus height: a 40 by 20 region gives 60 >> 2 = 15.
             float circleRadius = (motionRegion.Width + motionRegion.Height) >> 2;
-            Point center = new Point(motionRegion.X + motionRegion.Width >> 1, motionRegion.Y + motionRegion.Height >> 1);
+            Point center = new Point(motionRegion.X + (motionRegion.Width >> 1), motionRegion.Y + (motionRegion.Height >> 1));
 
             CircleF circle = new CircleF(center, circleRadius);
             // angle arrives in degrees and is converted to radians; the y offset is subtracted
