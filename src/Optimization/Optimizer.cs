@@ -43,17 +43,17 @@ namespace Tests.Basics.Optimization
                     testSet.Add(o.Key, (Parameter)o.Value.Clone());
                 }
 
-                // Up or down ?
+                // Up, down or unchanged ?
                 var argIndex = 0;
                 foreach (var pair in testSet)
                 {
-                    if (((i >> argIndex) & 1) == 1)
+                    if ((i / (int) Math.Pow(3, argIndex)) % 3 == 2)
                     {
-                        pair.Value.Value += pair.Value.Step;
+                        pair.Value.Value = Math.Min(pair.Value.Value + pair.Value.Step, pair.Value.MaxValue);
                     }
-                    else
+                    else if ((i / (int) Math.Pow(3, argIndex)) % 3 == 0)
                     {
-                        pair.Value.Value -= pair.Value.Step; 
+                        pair.Value.Value = Math.Max(pair.Value.Value - pair.Value.Step, pair.Value.MinValue); 
                     }
 
                     argIndex++;
@@ -102,6 +102,7 @@ namespace Tests.Basics.Optimization
                     m_model.GetArgs(testSet.Key).Value = testSet.Value.Value;
                 }
 
+                m_model.Run();
                 m_model.SetConcequence("Benchmark", bestResult.Value);
                 return true;
             }

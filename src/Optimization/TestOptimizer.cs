@@ -25,5 +25,24 @@ namespace Tests.Basics.Optimization
             Assert.AreEqual(7, model.GetArgs("x").Value);
             Assert.AreEqual(0.0, model.GetConcequence("Benchmark"));
         }
+
+        [TestMethod]
+        public void TestKeepsAParameterThatIsAlreadyBest()
+        {
+            var parameters = new Dictionary<String, Parameter>
+            {
+                { "x", new Parameter { Value = 0, MinValue = -20, MaxValue = 20, Step = 1 } },
+                { "z", new Parameter { Value = 0, MinValue = -20, MaxValue = 20, Step = 1 } }
+            };
+            var model = new DestrictiveModel(parameters, m => m.SetConcequence("y", -Math.Pow(m.GetArgs("x").Value - 7, 2) - Math.Pow(m.GetArgs("z").Value, 2)));
+            var optimizer = new Optimizer(model, m => m.GetConcequence("y"));
+
+            while (optimizer.Run())
+            {
+            }
+
+            Assert.AreEqual(7, model.GetArgs("x").Value);
+            Assert.AreEqual(0, model.GetArgs("z").Value);
+        }
     }
 }
