@@ -117,7 +117,7 @@ namespace Tests.Basics
         [TestMethod]
         public void TestVideo5()
         {
-            GrapFrames("Video6");
+            GrapFrames("Video5");
         }
 
         [TestMethod]
