@@ -307,7 +307,7 @@ namespace Tests.Basics
                 int index = 0;
                 // Frames are read from a materials folder six levels above the working directory
                 // and are named Sample_ followed by a five-digit index.
-                string path = System.IO.Directory.GetCurrentDirectory() + "\\..\\..\\..\\..\\..\\..\\099_Materials\\Middle\\";
+                string path = System.IO.Directory.GetCurrentDirectory() + "/../../../../../../099_Materials/Middle/";
                 // If the first frame is missing, the grabber test runs first to produce the frames
                 // before playback.
                 if (!System.IO.File.Exists(path + "Sample_00000.jpg"))
@@ -316,7 +316,7 @@ namespace Tests.Basics
                     TestVideoGraber grab = new TestVideoGraber();
                     grab.TestGrabVideoMaterialsMiddle();
                 }
-                String prefix = path + "\\" + "Sample_";
+                String prefix = path + "Sample_";
                 // Frames from disk carry no capture time, so this fixed start serves as the base
                 // for synthetic timestamps.
                 DateTime current = DateTime.Now;
@@ -329,8 +329,11 @@ namespace Tests.Basics
                    0.05, //MAX_GRADIENT - maximal optical flow gradient that will be considered when updating motion history
                     0.5); //MIN_GRADIENT - minimal optical flow gradient that will be considered when updating motion history 
 
-                Application.Idle += (sender, e) =>
+                EventHandler showNextFrame = (sender, e) =>
                 {
+                    // Playback stops at the last frame on disk.
+                    if (!System.IO.File.Exists(prefix + index.ToString("00000") + ".jpg"))
+                        return;
                     // index++ yields 0 for Sample_00000.jpg and leaves index at 1, so Update
                     // stamps that frame at current plus 100 ms; each later frame is 100 ms later,
                     // as if recorded at 10 frames per second. PyrDown halves the frame size.
@@ -385,12 +388,14 @@ namespace Tests.Basics
                         motionImageBox.Image = res;
                     }
                 };
+                Application.Idle += showNextFrame;
                 capturedImageBox.Width = 700;
                 capturedImageBox.Height = 700;
                 motionImageBox.Width = 700;
                 motionImageBox.Height = 700;
                 capturedImageBox.Show();
                 motionImageBox.ShowDialog();
+                Application.Idle -= showNextFrame;
             }
             catch (Exception ex)
             {
