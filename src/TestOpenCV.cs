@@ -94,7 +94,7 @@ namespace Tests.Basics
                 // The handler runs each time the viewer's modal message loop goes idle, so frames
                 // are grabbed continuously while the dialog is open; font is captured by the
                 // lambda and passed by ref to Draw.
-                Application.Idle += (e, i) =>
+                EventHandler showFrame = (e, i) =>
                 {
                     Image<Bgr, byte> frame = capture.QueryFrame();
                     // Bgr(255, 0, 0) is full blue because channels are ordered blue, green, red;
@@ -102,8 +102,11 @@ namespace Tests.Basics
                     frame.Draw("Hallo Hausi", ref font, new Point(10, 50), new Bgr(255, 0, 0));
                     viewer.Image = frame;
                 };
+                Application.Idle += showFrame;
                 // run the viewer
                 viewer.ShowDialog();
+                Application.Idle -= showFrame;
+                capture.Dispose();
             }
             catch (Exception ex)
             {
@@ -133,7 +136,7 @@ namespace Tests.Basics
                 }
 
                 MCvFont font = new MCvFont(FONT.CV_FONT_HERSHEY_COMPLEX, 1.0, 1.0); 
-                Application.Idle += (e, i) =>
+                EventHandler showFaces = (e, i) =>
                 {
                     // Capture image and convert to GRAY
                     Image<Bgr, byte> image = capture.QueryFrame();
@@ -159,8 +162,11 @@ namespace Tests.Basics
 
                     viewer.Image = image;
                 };
+                Application.Idle += showFaces;
                 // run the viewer
                 viewer.ShowDialog();
+                Application.Idle -= showFaces;
+                capture.Dispose();
             }
             catch (Exception ex)
             {
@@ -211,7 +217,7 @@ namespace Tests.Basics
 
                 // Show and ShowDialog below share the UI thread, so this one handler keeps both
                 // windows updated.
-                Application.Idle += (sender, e) =>
+                EventHandler showMotion = (sender, e) =>
                 {
                     using (MemStorage storage = new MemStorage()) //resuable memory storage
                     {
@@ -277,6 +283,7 @@ namespace Tests.Basics
                         motionImageBox.Image = res;
                     }
                 };
+                Application.Idle += showMotion;
                 capturedImageBox.Width = 700;
                 capturedImageBox.Height = 700;
                 motionImageBox.Width = 700;
@@ -286,6 +293,8 @@ namespace Tests.Basics
                 // would appear only after the first closed.
                 capturedImageBox.Show();
                 motionImageBox.ShowDialog();
+                Application.Idle -= showMotion;
+                capture.Dispose();
             }
             catch (Exception ex)
             {

@@ -99,7 +99,7 @@ namespace Tests.Basics.UI
 					0.5); // max area of motion
 
 				//Update the motion history and display the motion region (green) and motion details (red).
-				Application.Idle += new EventHandler(delegate(object send, EventArgs e)
+				EventHandler showMotion = new EventHandler(delegate(object send, EventArgs e)
 				{  
 					using (MemStorage storage = new MemStorage()) //create storage for motion components
 					{
@@ -154,6 +154,8 @@ namespace Tests.Basics.UI
 						motionImageBox.Image = maskedImage;
 					}
 				} );
+				Application.Idle += showMotion;
+				this.FormClosed += delegate { Application.Idle -= showMotion; capture.Dispose(); };
 			}
 			catch (Exception e)
 			{

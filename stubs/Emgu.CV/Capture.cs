@@ -7,7 +7,7 @@ using Emgu.CV.Structure;
 
 namespace Emgu.CV
 {
-    public class Capture
+    public class Capture : IDisposable
     {
         private readonly String[] m_files;
         private int m_next;
@@ -28,6 +28,11 @@ namespace Emgu.CV
             var file = m_files[m_next];
             m_next = (m_next + 1) % m_files.Length;
             return new Image<Bgr, byte>(file);
+        }
+
+        /// <summary>Releases the camera; the stand-in holds no device.</summary>
+        public void Dispose()
+        {
         }
     }
 }
