@@ -60,7 +60,7 @@ namespace Tests.Basics
             }
             if (kv.ToInt64() == 0)
             {
-                Console.WriteLine("Fatal Error, could not start Maple: {0}",
+                Assert.Fail("Fatal Error, could not start Maple: {0}",
                     System.Text.Encoding.ASCII.GetString(err_buf, 0, System.Array.IndexOf<byte>(err_buf, 0)));
                 return;
             }

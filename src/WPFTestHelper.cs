@@ -19,6 +19,7 @@ namespace Tests.Basics
             var setup = new AppDomainSetup { ApplicationBase = Environment.CurrentDirectory };
             var domain = AppDomain.CreateDomain("UI", new Evidence(AppDomain.CurrentDomain.Evidence), setup);
             domain.DoCallBack(toRun);
+            AppDomain.Unload(domain);
         }
     }
 }

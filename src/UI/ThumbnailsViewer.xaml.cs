@@ -56,7 +56,7 @@ namespace Tests.Basics.UI
             }
             else
             {
-                Close();
+                Dispatcher.BeginInvoke(new Action(Close));
             }
         }
 
