@@ -47,11 +47,12 @@ namespace Tests.Basics.Optimization
                 var argIndex = 0;
                 foreach (var pair in testSet)
                 {
-                    if ((i / (int) Math.Pow(3, argIndex)) % 3 == 2)
+                    var direction = (i / (int) Math.Pow(3, argIndex)) % 3;
+                    if (direction == 2)
                     {
                         pair.Value.Value = Math.Min(pair.Value.Value + pair.Value.Step, pair.Value.MaxValue);
                     }
-                    else if ((i / (int) Math.Pow(3, argIndex)) % 3 == 0)
+                    else if (direction == 0)
                     {
                         pair.Value.Value = Math.Max(pair.Value.Value - pair.Value.Step, pair.Value.MinValue); 
                     }
