@@ -99,7 +99,7 @@ namespace Tests.Basics.UI
 					0.5); // max area of motion
 
 				//Update the motion history and display the motion region (green) and motion details (red).
-				EventHandler showMotion = new EventHandler(delegate(object send, EventArgs e)
+				EventHandler showMotion = new EventHandler(delegate(object sender, EventArgs e)
 				{  
 					using (MemStorage storage = new MemStorage()) //create storage for motion components
 					{
@@ -110,15 +110,15 @@ namespace Tests.Basics.UI
 						motionHistory.Update(image.Convert<Gray, Byte>());
 
 						//Gets the motion mask
-						Image<Gray, Byte> maskimage = motionHistory.Mask;
+						Image<Gray, Byte> motionMask = motionHistory.Mask;
 						double[] minValues, maxValues; 
 						Point[] minLocations, maxLocations;
-						maskimage.MinMax(out minValues, out maxValues, out minLocations, out maxLocations); 
-						maskimage._Mul(255.0 / maxValues[0]);
+						motionMask.MinMax(out minValues, out maxValues, out minLocations, out maxLocations); 
+						motionMask._Mul(255.0 / maxValues[0]);
 						
 						//Convert the mask to color so that we can display move as a color component
-						Image<Bgr, Byte> maskedImage = new Image<Bgr, byte>(maskimage.Size);
-						maskedImage[0] = maskimage;
+						Image<Bgr, Byte> maskedImage = new Image<Bgr, byte>(motionMask.Size);
+						maskedImage[0] = motionMask;
 
 						double minArea = 100;
 
@@ -129,27 +129,27 @@ namespace Tests.Basics.UI
 						Seq<Emgu.CV.Structure.MCvConnectedComp> motionComponents = motionHistory.GetMotionComponents(storage);
 
 						//Loop through motion components
-						foreach (MCvConnectedComp componentCircle in motionComponents)
+						foreach (MCvConnectedComp component in motionComponents)
 						{
 							//if less than a certain area, then it's a 'ignoring area'
-							if(componentCircle.area < minArea) 
+							if(component.area < minArea) 
 								continue;
 
 							double angle, motionArea;
 							//Get the angle of the motion area
-							motionHistory.MotionInfo(componentCircle.rect, out angle, out motionArea);
+							motionHistory.MotionInfo(component.rect, out angle, out motionArea);
 
 							//if less than a certain small motion area, then ignore it, as it's nothing of interest
-							if (motionArea < (componentCircle.area * 0.05)) /* This ignores super small movement */
+							if (motionArea < (component.area * 0.05)) /* This ignores super small movement */
 								continue; //exclude: not enough motion to be wanted
-							DrawMotion(maskedImage, componentCircle.rect, angle, new Bgr(Color.Red));
+							DrawMotion(maskedImage, component.rect, angle, new Bgr(Color.Red));
 						} 
 						
 						//Computes angle and area of movement
-						double angle2, motionArea2;
-						motionHistory.MotionInfo(maskimage.ROI, out angle2, out motionArea2);
+						double overallAngle, overallMotionArea;
+						motionHistory.MotionInfo(motionMask.ROI, out overallAngle, out overallMotionArea);
 						//Draw the overall motion in green
-						DrawMotion(maskedImage, maskimage.ROI, angle2, new Bgr(Color.Green));
+						DrawMotion(maskedImage, motionMask.ROI, overallAngle, new Bgr(Color.Green));
 						
 						motionImageBox.Image = maskedImage;
 					}
