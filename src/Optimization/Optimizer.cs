@@ -77,8 +77,6 @@ namespace Tests.Basics.Optimization
 
             foreach (var testSet in testSets)
             {
-                var tx = String.Empty;
-
                 foreach (var pair in testSet)
                 {
                     m_model.GetArgs(pair.Key).Value = pair.Value.Value;
@@ -98,9 +96,9 @@ namespace Tests.Basics.Optimization
 
             if (bestResult.Value > activeValue)
             {
-                foreach (var testSet in bestResult.Test)
+                foreach (var pair in bestResult.Test)
                 {
-                    m_model.GetArgs(testSet.Key).Value = testSet.Value.Value;
+                    m_model.GetArgs(pair.Key).Value = pair.Value.Value;
                 }
 
                 m_model.Run();
