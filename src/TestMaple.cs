@@ -46,7 +46,7 @@ namespace Tests.Basics
 
             try
             {
-                kv = MapleEngine.StartMaple(argv.Length, argv, ref callbacks, (IntPtr)0, (IntPtr)0, err_buf);
+                kv = MapleEngine.StartMaple(argv.Length, argv, ref callbacks, IntPtr.Zero, IntPtr.Zero, err_buf);
             }
             catch (System.DllNotFoundException e)
             {
@@ -62,7 +62,6 @@ namespace Tests.Basics
             {
                 Assert.Fail("Fatal Error, could not start Maple: {0}",
                     System.Text.Encoding.ASCII.GetString(err_buf, 0, System.Array.IndexOf<byte>(err_buf, 0)));
-                return;
             }
 
             MapleEngine.EvalMapleStatement(kv, System.Text.Encoding.ASCII.GetBytes("plotsetup(maplet):"));  // no window handling so use maplet!!!

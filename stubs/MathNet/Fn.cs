@@ -3,6 +3,6 @@ namespace MathNet.Numerics
 {
     public static class Fn
     {
-        public static int Gcd(int a, int b) { return (int)Euclid.GreatestCommonDivisor((long)a, b); }
+        public static int Gcd(int a, int b) { return (int)Euclid.GreatestCommonDivisor(a, b); }
     }
 }
