@@ -105,31 +105,31 @@ namespace Tests.Basics
         [TestMethod]
         public void TestVideo3()
         {
-            GrapFrames("Video3");
+            GrabFrames("Video3");
         }
 
         [TestMethod]
         public void TestVideo4()
         {
-            GrapFrames("Video4");
+            GrabFrames("Video4");
         }
 
         [TestMethod]
         public void TestVideo5()
         {
-            GrapFrames("Video5");
+            GrabFrames("Video5");
         }
 
         [TestMethod]
         public void TestVideo6()
         {
-            GrapFrames("Video6");
+            GrabFrames("Video6");
         }
 
         [TestMethod]
         public void TestVideo7()
         {
-            GrapFrames("Video7");
+            GrabFrames("Video7");
         }
 
         [TestMethod]
@@ -154,7 +154,7 @@ namespace Tests.Basics
             }
         }
 
-        private void GrapFrames(String videoFileName)
+        private void GrabFrames(String videoFileName)
         {
             var mg = new MediaDetClass { Filename = Environment.CurrentDirectory + @"\..\..\..\..\..\..\099_Materials\Middle\" + videoFileName + ".wmv", CurrentStream = 0 };
 

@@ -20,10 +20,10 @@ namespace Tests.Basics.UI
         public ThumbnailsViewer()
         {
             InitializeComponent();
-            LoadImags();
+            LoadImages();
         }
 
-        private void LoadImags()
+        private void LoadImages()
         {
             var openFile = new OpenFileDialog();
             openFile.Multiselect = true;
@@ -62,7 +62,7 @@ namespace Tests.Basics.UI
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            LoadImags();
+            LoadImages();
         }
     }
 
