@@ -73,8 +73,7 @@ namespace Emgu.CV
                 for (int y = 0; y < h; y++)
                     for (int x = 0; x < w; x++)
                         if (m_mhi[y, x] > 0)
-                            mask.Data[y, x, 0] = (byte)Math.Round(Math.Max(0, Math.Min(255,
-                                (m_mhi[y, x] - (m_now - m_duration)) / m_duration * 255)));
+                            mask.Data[y, x, 0] = (byte)Math.Round(Math.Max(0, Math.Min(255, Recency(m_mhi[y, x]) * 255)));
                 return mask;
             }
         }
@@ -141,12 +140,18 @@ namespace Emgu.CV
                         }
                     if (min == 0 || max - min < m_minDelta || max - min > m_maxDelta || (gx == 0 && gy == 0)) continue;
                     // Each orientation counts as a unit vector, weighted by how recent the pixel is.
-                    double weight = (m_mhi[y, x] - (m_now - m_duration)) / m_duration, length = Math.Sqrt(gx * gx + gy * gy);
+                    double weight = Recency(m_mhi[y, x]), length = Math.Sqrt(gx * gx + gy * gy);
                     sumX += weight * gx / length;
                     sumY -= weight * gy / length; // image rows grow downward, angles count upward
                 }
             angle = sumX == 0 && sumY == 0 ? 0 : Math.Atan2(sumY, sumX) * 180 / Math.PI;
             if (angle < 0) angle += 360;
+        }
+
+        /// <summary>How recent a motion stamp is: 1 at the latest update, 0 one duration before it.</summary>
+        private double Recency(double stamp)
+        {
+            return (stamp - (m_now - m_duration)) / m_duration;
         }
     }
 }
